@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+using Soukoku.ExpressionParser;
+
+namespace TalsaLia.component.data
+{
+	public class DataVisibilityCondition
+	{
+		private List<string> variableList = new List<string>();   // enthält die anhand der Konfiguration zu ersetzenden Variablen
+		private string condition;
+		
+		public void setCondition(string condition) {
+			this.condition = condition;
+			
+			if ( condition!=null && condition!="") {
+				condition = condition.Replace("BITAND","&");
+				condition = condition.Replace("BITOR", "|");
+				condition = condition.Replace("AND", "&&");
+				condition = condition.Replace("OR", "||");
+				
+				this.condition = condition;
+				
+				variableList.Clear();
+				
+				foreach (string s in condition.Split(new Char [] {' ','(' ,')', '=','!','|','&','<','>'},StringSplitOptions.RemoveEmptyEntries) ) {
+					System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"^[-+]?[0-9]*\.?[0-9]+$"); 
+					if ( !regex.IsMatch(s) ) {
+						variableList.Add(s);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// ermittelt, ob das übergebene Element sichtbar bleiben soll oder ausgeblendet
+		/// </summary>
+		public bool calculate(provider.IDataProvider dataProvider, UIElement uielement) {
+			return calculate(dataProvider, uielement.Visibility==Visibility.Visible);
+		}		
+
+		/// <summary>
+		/// ermittelt, ob das übergebene Element sichtbar bleiben soll oder ausgeblendet
+		/// </summary>
+		public bool calculate(provider.IDataProvider dataProvider, bool defaultvalue=true) {
+			if ( condition!=null && condition!="" ) {
+				if ( dataProvider!=null ) {
+					Soukoku.ExpressionParser.Evaluator evaluator = new Evaluator(new EvaluationContext());
+					
+					string expr = condition;
+					foreach ( string variable in variableList ) {
+						expr = expr.Replace(variable, dataProvider.getValue(variable).ToString());
+					}
+					
+					ExpressionToken result = evaluator.Evaluate(expr, false);
+					return result.IsTrue(result.Value);
+				}
+			}
+			
+			return defaultvalue;
+		}
+	}
+}
