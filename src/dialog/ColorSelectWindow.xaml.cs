@@ -11,7 +11,7 @@ namespace TalsaLia.dialog {
 	public partial class ColorSelectWindow : Window {
 		public ColorSelectWindow() : base() {
 			InitializeComponent();
-			new util.NoBorderWindowMoveHandler(this, header);
+			new util.NoBorderWindowResizeHandler(this, header);
 			// Merged before the FindResource calls below so their keys can be found in these
 			// resources.
 			Resources.MergedDictionaries.Add(VALLATECControlManager.RESOURCES);

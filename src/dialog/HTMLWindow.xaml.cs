@@ -22,7 +22,7 @@ namespace TalsaLia.dialog
 		public HTMLWindow(int width=0, int height=0)
 		{
 			this.InitializeComponent();
-            new NoBorderWindowMoveHandler (this, header);
+            new NoBorderWindowResizeHandler (this, header);
             
             // A zero width or height leaves the HtmlLabel sized by its content, and SizeToContent
             // makes the window follow that size.

@@ -28,7 +28,7 @@ namespace TalsaLia.dialog
             this.InitializeComponent();
             // Built with this window and the header label, then not stored; whatever it does is
             // set up by its constructor.
-            new NoBorderWindowMoveHandler(this, this.header);
+            new NoBorderWindowResizeHandler(this, this.header);
             // Running the setter here collapses the error and warning images, so exactly one icon
             // shows from the start.
             this.IconType = Icon.INFO;

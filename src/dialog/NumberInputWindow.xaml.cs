@@ -27,7 +27,7 @@ namespace TalsaLia.dialog
             this.WasOK = false;
             this.Activated += new EventHandler (this.OnActivated);
             this.KeyDown += new KeyEventHandler (this.OnKeyDown);
-            new NoBorderWindowMoveHandler (this, this.header);			
+            new NoBorderWindowResizeHandler (this, this.header);			
 		}		
 
 		private void OnActivated(object sender, EventArgs e)

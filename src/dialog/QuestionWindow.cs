@@ -26,7 +26,7 @@ namespace TalsaLia.dialog
             this.Activated += OnActivated;
             KeyDown += OnKeyDown;
 
-            new NoBorderWindowMoveHandler(this, header);
+            new NoBorderWindowResizeHandler(this, header);
         }
 
         void OnActivated(object sender, System.EventArgs e)
