@@ -164,6 +164,11 @@ namespace TalsaLia.component
         private void takeText()
         {
             long entered;
+            if (this.textBox.Text == this.convertToDisplay(this.value))
+            {
+                // The text still shows the value: nothing was entered.
+                return;
+            }
             if (this.convertFromDisplay(this.textBox.Text, out entered))
             {
                 this.enterValue(entered);

@@ -101,8 +101,8 @@ namespace TalsaLia.component.data {
 			set { 
 				communicationName1 = value;
 				if ( communicationName1!=null && communicationName1!="" && communicationProvider!=null ) {
-					communicationProvider.getMinValue(communicationName1);
-					communicationProvider.getMaxValue(communicationName1);
+					value1.MinValue = (int)communicationProvider.getMinValue(communicationName1);
+					value1.MaxValue = (int)communicationProvider.getMaxValue(communicationName1);
 					communicationProvider.ValueAvailable += OnSystemConfiguration;
 					communicationValueAvailableRegistered = true;
 
@@ -118,8 +118,8 @@ namespace TalsaLia.component.data {
 			set { 
 				communicationName2 = value;
 				if ( communicationName2!=null && communicationName2!="" ) {
-					communicationProvider.getMinValue(communicationName2);
-					communicationProvider.getMaxValue(communicationName2);
+					value2.MinValue = (int)communicationProvider.getMinValue(communicationName2);
+					value2.MaxValue = (int)communicationProvider.getMaxValue(communicationName2);
 					communicationProvider.ValueAvailable += OnSystemConfiguration;
 					communicationValueAvailableRegistered = true;
 					

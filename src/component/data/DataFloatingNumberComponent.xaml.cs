@@ -215,8 +215,8 @@ namespace TalsaLia.component.data
                 // visibility untouched.
                 if (this.communicationName != null && this.communicationName != "" && this.communicationProvider != null)
                 {
-                    this.communicationProvider.getMinValue(this.communicationName);
-                    this.communicationProvider.getMaxValue(this.communicationName);
+                    this.value.MinValue = (int)this.communicationProvider.getMinValue(this.communicationName);
+                    this.value.MaxValue = (int)this.communicationProvider.getMaxValue(this.communicationName);
 
                     this.communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
                     this.communicationValueAvailableRegistered = true;
