@@ -119,7 +119,7 @@ namespace TalsaLia.component
             }
 
             //  Create Rect for each corner
-            Rect tlRect = new Rect(baseRect.Location.X, baseRect.Location.Y, Math.Max(0, cornerRadius.TopLeft - halfLeftThick), Math.Max(0, cornerRadius.TopLeft - halfRightThick));
+            Rect tlRect = new Rect(baseRect.Location.X, baseRect.Location.Y, Math.Max(0, cornerRadius.TopLeft - halfLeftThick), Math.Max(0, cornerRadius.TopLeft - halfTopThick));
 
             // Example: for a 200 by 100 rect with thickness 2 and radius 10, tlRect is (0,0,9,9),
             // trRect starts at x 191 and is 9 by 9, brRect is at (191,91) and blRect is at (0,91).

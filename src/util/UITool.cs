@@ -125,7 +125,6 @@ namespace TalsaLia.util {
 			if (text != null && text != "") {
 				result = new ToolTip();
 				StackPanel sp = new StackPanel();
-				sp.Orientation = Orientation.Horizontal;
 				if (header != "") {
 					TextBlock headerTextBlock = new TextBlock(new Bold(new Run(header + "\r")));
 					headerTextBlock.TextWrapping = TextWrapping.Wrap;
