@@ -46,6 +46,9 @@ namespace TalsaLia.dialog {
 				Left = windowPos.X / ownerScale.X + Owner.ActualWidth / 2 - ActualWidth / 2;
 				Top = windowPos.Y / ownerScale.Y + 150;
 			}
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			Activated -= OnActivated;
 		}
 		/// <summary>
 		/// Clicking commits the colour, moving only previews it in the swatch, and leaving restores

@@ -2,8 +2,9 @@
  * Shows a borderless coloured notice over an owner window and closes it three seconds after
  * construction. The flag constructor picks one of two fixed colours and passes it on to the colour
  * constructor. That constructor fills the border, scales the font, starts the timer and subscribes
- * to the owner's move and resize events. Those events rerun OnActivated, so the toast is rescaled
- * and re-centred whenever the owner changes.
+ * to the owner's move and resize events. Those events rerun OnActivated, so the toast is re-centred
+ * whenever the owner changes; it is scaled only the first time. Closing stops the timer and drops
+ * the owner's events.
  */
 namespace TalsaLia.dialog
 {
@@ -42,16 +43,28 @@ namespace TalsaLia.dialog
             // owner must not be null, because it is dereferenced here.
             owner.LocationChanged += OnActivated;
             owner.SizeChanged += OnActivated;
+            // However the toast closes, neither the timer nor the owner keeps it afterwards.
+            this.Closed += (sender, e) =>
+            {
+                timer.Stop();
+                owner.LocationChanged -= OnActivated;
+                owner.SizeChanged -= OnActivated;
+            };
         }
 
         void OnActivated(object sender, System.EventArgs e)
         {
-            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
-            root.RenderTransform = scaleTransform;
+            // Scaled once: a later call, from the owner's move or resize or a new activation, only
+            // re-centres the toast, else its size would be multiplied by SCALE again.
+            if (!(root.RenderTransform is ScaleTransform))
+            {
+                ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
+                root.RenderTransform = scaleTransform;
 
-            Width = ActualWidth * VALLATECControlManager.SCALE;
-            Height = ActualHeight * VALLATECControlManager.SCALE;
-            UpdateLayout();
+                Width = ActualWidth * VALLATECControlManager.SCALE;
+                Height = ActualHeight * VALLATECControlManager.SCALE;
+                UpdateLayout();
+            }
 
             if (Owner != null)
             {

@@ -2,7 +2,7 @@
  * Shows a borderless message dialog with a header, a body text, one of three icons and a single OK
  * button. The constructor builds the XAML tree, selects the info icon and hooks key and load
  * events. OnActivated is wired in the XAML; it scales the clipping border by
- * VALLATECControlManager.SCALE and places the window over its owner. OK, Return and Escape all
+ * VALLATECControlManager.SCALE and places the window over its owner, once. OK, Return and Escape all
  * just close the window, so the caller gets no result back.
  */
 namespace TalsaLia.dialog
@@ -64,6 +64,9 @@ namespace TalsaLia.dialog
                 Left = (p.X / screenScaling.X) + (Owner.ActualWidth / 2) - (ActualWidth / 2);
                 Top = (p.Y / screenScaling.Y) + 150;
             }
+            // Only the first activation scales and places the window; each later one would
+            // multiply its size by SCALE again.
+            Activated -= OnActivated;
         }
 
         void OnKeyDown(object sender, KeyEventArgs e)

@@ -2,7 +2,7 @@
  * Lets the user tick any number of options and reports the state of each one. addSelection appends
  * CheckBoxes to selectionList after the content label, and addSpacer adds gaps between them. After
  * the modal run the caller checks WasOK and reads getSelectionResult, which maps each option's key
- * to whether it is ticked. On activation the window scales by the manager's SCALE and centres over
+ * to whether it is ticked. On its first activation the window scales by the manager's SCALE and centres over
  * its owner.
  */
 using System;
@@ -57,6 +57,9 @@ namespace TalsaLia.dialog
                 this.Left = p.X/displayScaling.X + this.Owner.ActualWidth/2 - this.ActualWidth/2;
                 this.Top = p.Y/displayScaling.Y + 150;
 			}				
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			this.Activated -= new EventHandler(this.OnActivated);
 		}				
 
         private void OnKeyDown(object sender, KeyEventArgs e)

@@ -1,8 +1,8 @@
 /*
  * Asks the user for a whole number through a NumberBox control. Value, Unit, MinValue and MaxValue
  * pass straight through to that control, so the window keeps no number state of its own. The
- * caller sets the labels and limits, shows the window, and then reads WasOK and Value. Activation
- * scales the window by the manager's SCALE and centres it over its owner, 150 units below the
+ * caller sets the labels and limits, shows the window, and then reads WasOK and Value. The first
+ * activation scales the window by the manager's SCALE and centres it over its owner, 150 units below the
  * owner's top.
  */
 using System;
@@ -58,6 +58,9 @@ namespace TalsaLia.dialog
                 this.Left = p.X/displayScaling.X + this.Owner.ActualWidth/2 - this.ActualWidth/2;
                 this.Top = p.Y/displayScaling.Y + 150;
 			}				
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			this.Activated -= new EventHandler(this.OnActivated);
 		}				
 		
         private void OnKeyDown(object sender, KeyEventArgs e)

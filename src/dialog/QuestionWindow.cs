@@ -49,6 +49,9 @@ namespace TalsaLia.dialog
                 Left = (p.X / screenScaling.X) + (Owner.ActualWidth / 2) - (ActualWidth / 2);
                 Top = (p.Y / screenScaling.Y) + 150;
             }
+            // Only the first activation scales and places the window; each later one would
+            // multiply its size by SCALE again.
+            this.Activated -= OnActivated;
         }
 
         void OnKeyDown(object sender, KeyEventArgs e)

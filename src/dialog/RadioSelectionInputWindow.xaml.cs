@@ -3,7 +3,7 @@
  * and Text, then calls addSelection and addSpacer in display order and may call setSelection.
  * After showing the window it reads WasOK and getSelection. Every control is appended to
  * selectionList after the existing content label, so the text always sits above the options.
- * Activation scales the window by the manager's SCALE and centres it over its owner, 150 units
+ * The first activation scales the window by the manager's SCALE and centres it over its owner, 150 units
  * below the owner's top.
  */
 using System;
@@ -59,6 +59,9 @@ namespace TalsaLia.dialog
                 this.Left = p.X/displayScaling.X + this.Owner.ActualWidth/2 - this.ActualWidth/2;
                 this.Top = p.Y/displayScaling.Y + 150;
 			}				
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			this.Activated -= new EventHandler(this.OnActivated);
 		}				
 
         private void OnKeyDown(object sender, KeyEventArgs e)

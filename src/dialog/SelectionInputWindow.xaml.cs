@@ -3,7 +3,7 @@
  * display text in a SelectionItem and appends it to the ComboBox, and getSelection and
  * setSelection convert between the chosen item and its key. Content fills the message label and
  * Text fills the label beside the list. After showing the window, the caller reads WasOK and
- * getSelection. Activation scales the window and centres it over its owner.
+ * getSelection. The first activation scales the window and centres it over its owner.
  */
 using System;
 using System.Windows;
@@ -74,6 +74,9 @@ namespace TalsaLia.dialog
                 this.Left = p.X/displayScaling.X + this.Owner.ActualWidth/2 - this.ActualWidth/2;
                 this.Top = p.Y/displayScaling.Y + 150;
 			}				
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			this.Activated -= new EventHandler(this.OnActivated);
 		}				
 
         private void OnKeyDown(object sender, KeyEventArgs e)

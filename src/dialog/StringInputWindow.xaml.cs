@@ -1,7 +1,7 @@
 /*
  * Asks the user for one line of free text in a TextBox. The caller sets Header, sets Content for
  * the message and Text for the field label, and may preset Value. After showing the window, it
- * checks WasOK before using Value. Activation scales the window by the manager's SCALE and centres
+ * checks WasOK before using Value. The first activation scales the window by the manager's SCALE and centres
  * it over its owner.
  */
 using System;
@@ -58,6 +58,9 @@ namespace TalsaLia.dialog
                 this.Left = p.X/displayScaling.X + this.Owner.ActualWidth/2 - this.ActualWidth/2;
                 this.Top = p.Y/displayScaling.Y + 150;
 			}				
+			// Only the first activation scales and places the window; each later one would
+			// multiply its size by SCALE again.
+			this.Activated -= new EventHandler(this.OnActivated);
 		}				
 		
         private void OnKeyDown(object sender, KeyEventArgs e)
