@@ -12,6 +12,8 @@ namespace Tests
             provider.values["Sys.mode"] = 2;
             provider.values["Sys.level"] = 5;
             provider.values["Sys.flags"] = 5;
+            provider.values["Sys.levelMax"] = 9;
+            provider.values["Sys.COLOR"] = 3;
             DataProvider.setProvider("default", provider);
             return DataProvider.getProvider("default");
         }
@@ -39,6 +41,13 @@ namespace Tests
             Assert.False(calculate("Sys.flags BITAND 2"));
             Assert.True(calculate("(Sys.flags BITOR 2) == 7"));
             Assert.True(calculate("!(Sys.mode != 2) AND Sys.level <= 5"));
+        }
+
+        [Fact]
+        public void variableNamesAreReplacedWhole()
+        {
+            Assert.True(calculate("Sys.level < Sys.levelMax"));
+            Assert.True(calculate("Sys.COLOR == 3 AND Sys.mode == 2"));
         }
 
         [Fact]

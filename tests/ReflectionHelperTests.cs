@@ -23,6 +23,14 @@ namespace Tests
             public double factor;
         }
 
+        public class Station
+        {
+            public string label = "press";
+            public int count = 4;
+            public Axis spare;
+            public Axis[] axes = { new Axis(), null };
+        }
+
         [Fact]
         public void setsAndGetsIntAndLongThroughArrayPath()
         {
@@ -76,6 +84,22 @@ namespace Tests
                 { "axes.0.position", 0 },
                 { "axes.1.max", 0 },
                 { "axes.1.position", 7 },
+            }, leaves);
+        }
+
+        [Fact]
+        public void analyseSkipsStringsAndNulls()
+        {
+            Station station = new Station();
+            station.axes[0].max = 6;
+
+            Dictionary<string, long> leaves = ReflectionHelper.analyse("", station);
+
+            Assert.Equal(new Dictionary<string, long>
+            {
+                { "count", 4 },
+                { "axes.0.max", 6 },
+                { "axes.0.position", 0 },
             }, leaves);
         }
     }

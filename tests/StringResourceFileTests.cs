@@ -17,6 +17,16 @@ namespace Tests
         }
 
         [Fact]
+        public void textInsideElementsWithoutNameStaysWithItsString()
+        {
+            StringResourceFile file = new StringResourceFile();
+            file.loadFromString("<resources><string name=\"greeting\">Hello <b>World</b>!</string><string-array name=\"planets\"><item>Mercury</item></string-array><string name=\"title\">Settings</string></resources>");
+
+            Assert.Equal("Hello World!", file.getString("greeting"));
+            Assert.Equal("Settings", file.getString("title"));
+        }
+
+        [Fact]
         public void secondLoadOverwritesAndClearEmpties()
         {
             StringResourceFile file = new StringResourceFile();

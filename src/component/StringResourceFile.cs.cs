@@ -22,7 +22,12 @@ namespace TalsaLia.component
 				while ( reader.Read() ) {
 					switch ( reader.NodeType ) {
 						case XmlNodeType.Element: 
-							id = reader.GetAttribute("name");
+							// An element without a name, such as an inline tag or an array item, adds
+							// its text to the string around it.
+							if ( reader.GetAttribute("name")!=null ) {
+								id = reader.GetAttribute("name");
+								strings[id] = "";
+							}
 							break;
 						case XmlNodeType.ProcessingInstruction:
 						case XmlNodeType.XmlDeclaration:
@@ -30,7 +35,7 @@ namespace TalsaLia.component
 						case XmlNodeType.Comment:
 							break;
 						case XmlNodeType.Text:
-							strings[id] = reader.Value.Replace("\\n", "\n");
+							strings[id] = getString(id) + reader.Value.Replace("\\n", "\n");
 							break;
 					}
 				}

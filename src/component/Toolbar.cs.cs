@@ -292,8 +292,8 @@ namespace TalsaLia.component
 				Point pos = e.GetPosition(null);
 				Vector diff = dragStartPoint.Value - pos;
 				if ( e.LeftButton==MouseButtonState.Pressed && 
-					Math.Abs(diff.X)>SystemParameters.MinimumHorizontalDragDistance ||
-					 Math.Abs(diff.Y)>SystemParameters.MinimumVerticalDragDistance ) {
+					(Math.Abs(diff.X)>SystemParameters.MinimumHorizontalDragDistance ||
+					 Math.Abs(diff.Y)>SystemParameters.MinimumVerticalDragDistance) ) {
 					ClippingBorder clippingBorder = getClippingBorder(sender);
 					Item item = (Item) clippingBorder.Tag;
 					selectedID = item.id;

@@ -27,7 +27,8 @@ namespace TalsaLia.util
                 {
                     if (refField.field.FieldType.Name == "Int32")
                     {
-                        int newValue = (int)value;
+                        // A value outside the int range throws here, so nothing is written.
+                        int newValue = checked((int)value);
                         refField.field.SetValue(refField.instance, newValue);
                         ret = true;
                     }
@@ -119,7 +120,7 @@ namespace TalsaLia.util
                         {
                             if (count == index)
                             {
-                                type = elem.GetType();
+                                type = elem == null ? null : elem.GetType();
                                 classInstance = elem;
                                 break;
                             }
@@ -151,14 +152,20 @@ namespace TalsaLia.util
 
         /// <summary>
         /// Keys are paths with leading dots trimmed, so field b inside field a under prefix ""
-        /// gives "a.b". Arrays recurse per element with the index in the path, class fields
-        /// recurse, and other non-static fields are parsed from their text, so text that is not an
-        /// integer throws. A duplicate key throws from Add or ToDictionary.
+        /// gives "a.b". Arrays recurse per element with the index in the path, non-static class
+        /// fields recurse, so a string, whose only public field is static, adds nothing, and other
+        /// non-static fields are parsed from their text, so text that is not an integer throws.
+        /// Null fields and elements add nothing. A duplicate key throws from Add or ToDictionary.
         /// </summary>
         public static Dictionary<string, long> analyse(string prefix, object ana)
                  
         {
             Dictionary<string, long> valueDict = new Dictionary<string, long>();
+            // A null field or array element has no leaves.
+            if (ana == null)
+            {
+                return valueDict;
+            }
 
             FieldInfo[] fields = ana.GetType().GetFields();
             foreach (FieldInfo fieldinfo in fields)
@@ -169,13 +176,13 @@ namespace TalsaLia.util
                 if (type.IsArray)
                 {
                     Array arr = (Array)fieldinfo.GetValue(ana);
-                    for (int i = 0; i < arr.Length; i++)
+                    for (int i = 0; arr != null && i < arr.Length; i++)
                     {
                         object inst = arr.GetValue(i);
                         valueDict =valueDict  = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name + "." + i.ToString(), inst)).ToDictionary(e => e.Key, e => e.Value); ;
                     }
                 }
-                else if (type.IsClass )
+                else if (type.IsClass && !fieldinfo.IsStatic)
                 {
                     valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name, fieldinfo.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value); ;
                 }

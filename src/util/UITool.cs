@@ -262,9 +262,12 @@ namespace TalsaLia.util {
 			var ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(height * stride);
 			bitmapSource.CopyPixels(new Int32Rect(0, 0, width, height), ptr, height * stride, stride);
 			// This Bitmap reads pixels from the unmanaged block instead of copying them, so the
-			// block must stay allocated while the bitmap is used. The data is always read as
-			// 32-bit premultiplied ARGB, so the source is expected to have that layout.
-			var result = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr);
+			// result is a copy of it that owns its pixels, and the block is freed. The data is always
+			// read as 32-bit premultiplied ARGB, so the source is expected to have that layout.
+			var view = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr);
+			var result = new System.Drawing.Bitmap(view);
+			view.Dispose();
+			System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
 			return result;
 		}
 
@@ -310,9 +313,14 @@ namespace TalsaLia.util {
 
 
 			Graphics g = Graphics.FromImage(adjustedImage);
+			// The adjusted pixels replace the copy's instead of blending over them, so a lower alpha
+			// and translucent pixels keep their adjustment.
+			g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 			g.DrawImage(originalImage, new System.Drawing.Rectangle(0, 0, adjustedImage.Width, adjustedImage.Height),
 				0, 0, rect.Width, rect.Height, GraphicsUnit.Pixel, imageAttributes);
 			g.Flush();
+			g.Dispose();
+			imageAttributes.Dispose();
 
 			return adjustedImage;
 		}
@@ -373,7 +381,10 @@ namespace TalsaLia.util {
 		public static string getStringResource(string assemblyName, string resourceName) {
 			string stringResource = "";
 			try {
-				stringResource = new StreamReader(Application.GetResourceStream(getResourceURI(assemblyName, resourceName)).Stream).ReadToEnd();
+				// Closing the reader closes the resource stream too.
+				using (StreamReader reader = new StreamReader(Application.GetResourceStream(getResourceURI(assemblyName, resourceName)).Stream)) {
+					stringResource = reader.ReadToEnd();
+				}
 			} catch (Exception e) {
 				throw new Exception("Error getting StringResource (" + resourceName + ") from (" + assemblyName + ")", e);
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -16,10 +17,11 @@ namespace TalsaLia.component.data
 			this.condition = condition;
 			
 			if ( condition!=null && condition!="") {
-				condition = condition.Replace("BITAND","&");
-				condition = condition.Replace("BITOR", "|");
-				condition = condition.Replace("AND", "&&");
-				condition = condition.Replace("OR", "||");
+				// Only whole words are operators, so a variable such as Sys.COLOR keeps its name.
+				condition = Regex.Replace(condition, @"(?<![\w.])BITAND(?![\w.])", "&");
+				condition = Regex.Replace(condition, @"(?<![\w.])BITOR(?![\w.])", "|");
+				condition = Regex.Replace(condition, @"(?<![\w.])AND(?![\w.])", "&&");
+				condition = Regex.Replace(condition, @"(?<![\w.])OR(?![\w.])", "||");
 				
 				this.condition = condition;
 				
@@ -51,7 +53,8 @@ namespace TalsaLia.component.data
 					
 					string expr = condition;
 					foreach ( string variable in variableList ) {
-						expr = expr.Replace(variable, dataProvider.getValue(variable).ToString());
+						// Whole names only, so Sys.level does not change the start of Sys.levelMax.
+						expr = Regex.Replace(expr, @"(?<![\w.])" + Regex.Escape(variable) + @"(?![\w.])", dataProvider.getValue(variable).ToString());
 					}
 					
 					ExpressionToken result = evaluator.Evaluate(expr, false);
