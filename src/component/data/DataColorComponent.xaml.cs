@@ -118,11 +118,14 @@ namespace TalsaLia.component.data
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Re-attaches only the handlers whose flags say they were registered.
+            // Re-attaches only the handlers whose flags say they were registered. A setter may have
+            // attached one already, so each is removed before it is added and one subscription stays.
             if (communicationValueAvailableRegistered) { 
+                communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
             }
             if (communicationValueChangeRegistered) { 
+                communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             }
             // Only the first Loaded refreshes the value. Clearing the flag leaves later refreshes
@@ -212,7 +215,14 @@ namespace TalsaLia.component.data
                 return result;
             }
             set {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again.
+                if (this.communicationProvider != null)
+                {
+                    this.OnUnloaded(this, null);
+                }
                 this.communicationProvider = DataProvider.getProvider(value);
+                this.CommunicationName = this.communicationName;
             }
         }
 
@@ -232,6 +242,7 @@ namespace TalsaLia.component.data
                 // subscribed and visibility is not re-evaluated here.
                 if (this.communicationName != null && this.communicationName != "" && this.communicationProvider != null)
                 { 
+                    this.communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                     this.communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
                     this.communicationValueAvailableRegistered = true;
                     // The condition setter registers the change handler only once a name exists.
@@ -289,8 +300,8 @@ namespace TalsaLia.component.data
         /// </summary>
         public void registerValueChange()
         {
-            // Subscriptions add up: each call attaches one more handler, and each
-            // unregisterValueChange removes one.
+            // Removing the handler first keeps one subscription, however often this is called.
+            this.communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
             this.communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             this.communicationValueChangeRegistered = true;
         }
@@ -310,6 +321,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
+            // Cleared so a later Loaded does not re-attach the handler.
+            this.communicationValueAvailableRegistered = false;
         }
         // ************************************************************************
         //
@@ -329,8 +342,9 @@ namespace TalsaLia.component.data
             {
                 string whichName = this.communicationName;
                 // The alternate name is used only for the description and the display name. The
-                // colour is still read under CommunicationName.
-                if( this.AlternameResourceName != "") whichName = this.AlternameResourceName;
+                // colour is still read under CommunicationName. Its {0} takes the text between < and >
+                // in the communication name.
+                if( this.AlternameResourceName != "") whichName = string.Format(this.AlternameResourceName, System.Text.RegularExpressions.Regex.Match(this.communicationName, "<(.*?)>").Groups[1].Value);
                 string description = this.communicationProvider.getDescription(whichName);
                 if (description == "") description = VALLATECControlManager.getText("TOOLTIP_MISSING");
                 // The text is built on each opening, so it reflects the provider's texts at that

@@ -38,10 +38,13 @@ namespace TalsaLia.component.data {
 		}
 		
 		private void OnLoaded(object sender, RoutedEventArgs e) {
+			// A setter may have attached a handler already, so each is removed before it is added and one subscription stays.
 			if ( communicationValueAvailableRegistered ) {
+				communicationProvider.ValueAvailable -= OnSystemConfiguration;
 				communicationProvider.ValueAvailable += OnSystemConfiguration;
 			}
 			if ( communicationValueChangeRegistered ) {
+				communicationProvider.ValueChange -= OnSystemConfiguration;
 				communicationProvider.ValueChange += OnSystemConfiguration;
 			}
 			if ( AutoUpdateOnLoad ) {
@@ -88,7 +91,13 @@ namespace TalsaLia.component.data {
 				return result;
 			}
 			set {
+				// Set after the names, the new provider takes over: the old one's handlers are removed and the names are bound again.
+				if ( communicationProvider!=null ) {
+					OnUnloaded(this, null);
+				}
 				communicationProvider = DataProvider.getProvider(value);
+				CommunicationName1 = communicationName1;
+				CommunicationName2 = communicationName2;
 			}				
 		}
 
@@ -103,6 +112,7 @@ namespace TalsaLia.component.data {
 				if ( communicationName1!=null && communicationName1!="" && communicationProvider!=null ) {
 					value1.MinValue = (int)communicationProvider.getMinValue(communicationName1);
 					value1.MaxValue = (int)communicationProvider.getMaxValue(communicationName1);
+					communicationProvider.ValueAvailable -= OnSystemConfiguration;
 					communicationProvider.ValueAvailable += OnSystemConfiguration;
 					communicationValueAvailableRegistered = true;
 
@@ -120,6 +130,7 @@ namespace TalsaLia.component.data {
 				if ( communicationName2!=null && communicationName2!="" ) {
 					value2.MinValue = (int)communicationProvider.getMinValue(communicationName2);
 					value2.MaxValue = (int)communicationProvider.getMaxValue(communicationName2);
+					communicationProvider.ValueAvailable -= OnSystemConfiguration;
 					communicationProvider.ValueAvailable += OnSystemConfiguration;
 					communicationValueAvailableRegistered = true;
 					
@@ -161,6 +172,7 @@ namespace TalsaLia.component.data {
 		/// meldet, dass das Objekt getriggert wird, falls sich die Communication ändert
 		/// </summary>
 		public void registerValueChange() {
+			communicationProvider.ValueChange -= OnSystemConfiguration;
 			communicationProvider.ValueChange += OnSystemConfiguration;
 			communicationValueChangeRegistered = true;
 		}
@@ -178,6 +190,7 @@ namespace TalsaLia.component.data {
 		/// </summary>
 		public void unregisterValueAvailable() {
 			communicationProvider.ValueAvailable -= OnSystemConfiguration;
+			communicationValueAvailableRegistered = false;
 		}
 
 		/// <summary>

@@ -101,13 +101,16 @@ namespace TalsaLia.component.data
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Only handlers whose flag is set are re-attached.
+            // Only handlers whose flag is set are re-attached. A setter may have attached one
+            // already, so each is removed before it is added and one subscription stays.
             if (communicationValueAvailableRegistered)
             {
+                communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
             }
             if (communicationValueChangeRegistered)
             {
+                communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             }
             // Refreshes on the first Loaded only; afterwards provider events drive the updates.
@@ -195,7 +198,14 @@ namespace TalsaLia.component.data
             }
             set
             {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again.
+                if (this.communicationProvider != null)
+                {
+                    this.OnUnloaded(this, null);
+                }
                 this.communicationProvider = DataProvider.getProvider(value);
+                this.CommunicationName = this.communicationName;
             }
         }
 
@@ -218,6 +228,7 @@ namespace TalsaLia.component.data
                     this.value.MinValue = (int)this.communicationProvider.getMinValue(this.communicationName);
                     this.value.MaxValue = (int)this.communicationProvider.getMaxValue(this.communicationName);
 
+                    this.communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                     this.communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
                     this.communicationValueAvailableRegistered = true;
                     // Re-applies the stored condition. Its setter registers the change handler
@@ -287,7 +298,8 @@ namespace TalsaLia.component.data
         /// </summary>
         public void registerValueChange()
         {
-            // Each call adds one more subscription, and unregisterValueChange removes one.
+            // Removing the handler first keeps one subscription, however often this is called.
+            this.communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
             this.communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             this.communicationValueChangeRegistered = true;
         }
@@ -308,6 +320,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
+            // Cleared so a later Loaded does not re-attach the handler.
+            this.communicationValueAvailableRegistered = false;
         }
 
         // **********************************************************
@@ -342,7 +356,8 @@ namespace TalsaLia.component.data
                 string whichName = this.communicationName;
                 if (this.AlternameResourceName != "")
                 {
-                    whichName = this.AlternameResourceName;
+                    // Its {0} takes the text between < and > in the communication name.
+                    whichName = string.Format(this.AlternameResourceName, System.Text.RegularExpressions.Regex.Match(this.communicationName, "<(.*?)>").Groups[1].Value);
                 }
                 string description = this.communicationProvider.getDescription(whichName);
                 if (description == "")

@@ -34,7 +34,7 @@ namespace TalsaLia.component.data
 
         /// <summary>
         /// Starts as the "default" provider. Handlers attach to the provider that is current when
-        /// CommunicationName is set, so the provider name must be set first.
+        /// CommunicationName is set; a provider set later takes them over.
         /// </summary>
         private IDataProvider communicationProvider;
         
@@ -83,7 +83,15 @@ namespace TalsaLia.component.data
             }
             set
             {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again.
+                if (this.communicationProvider != null)
+                {
+                    this.unregisterValueAvailable();
+                    this.unregisterValueChange();
+                }
                 this.communicationProvider = DataProvider.getProvider(value);
+                this.CommunicationName = this.communicationName;
             }
         }
 
@@ -111,6 +119,7 @@ namespace TalsaLia.component.data
 
                     // This class keeps no flag and has no Loaded or Unloaded handling, so this
                     // subscription lasts until unregisterValueAvailable is called.
+                    this.communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                     this.communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
                     // Re-applies the stored condition, whose setter registers the change handler
                     // only once a name exists, so the attribute order does not matter.
@@ -176,7 +185,8 @@ namespace TalsaLia.component.data
         /// </summary>
         public void registerValueChange()
         {
-            // Each call adds one more subscription, and unregisterValueChange removes one.
+            // Removing the handler first keeps one subscription, however often this is called.
+            this.communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
             this.communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
         }
 

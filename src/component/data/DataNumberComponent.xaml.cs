@@ -44,7 +44,7 @@ namespace TalsaLia.component.data
 
         /// <summary>
         /// Starts as the "default" provider. Handlers attach to the provider that is current when
-        /// CommunicationName is set, so CommunicationProviderName must be set first.
+        /// CommunicationName is set; a provider set later takes them over.
         /// </summary>
         private IDataProvider communicationProvider;
 
@@ -99,13 +99,16 @@ namespace TalsaLia.component.data
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Only handlers whose flag is set are re-attached.
+            // Only handlers whose flag is set are re-attached. A setter may have attached one
+            // already, so each is removed before it is added and one subscription stays.
             if (communicationValueAvailableRegistered)
             {
+                communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
             }
             if (communicationValueChangeRegistered)
             {
+                communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
                 communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             }
             // Only the first Loaded refreshes the value. The cleared flag leaves later refreshes
@@ -194,7 +197,14 @@ namespace TalsaLia.component.data
             }
             set
             {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again.
+                if (this.communicationProvider != null)
+                {
+                    this.OnUnloaded(this, null);
+                }
                 this.communicationProvider = DataProvider.getProvider(value);
+                this.CommunicationName = this.communicationName;
             }
         }
 
@@ -220,6 +230,7 @@ namespace TalsaLia.component.data
                     // value.
                     this.value.MaxValue = (int)this.communicationProvider.getMaxValue(this.CommunicationName);
 
+                    this.communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
                     this.communicationProvider.ValueAvailable += new EventHandler(this.OnSystemConfiguration);
                     this.communicationValueAvailableRegistered = true;
                     // The condition setter registers the change handler only once a name exists,
@@ -288,7 +299,8 @@ namespace TalsaLia.component.data
         /// </summary>
         public void registerValueChange()
         {
-            // Each call adds one more subscription, and unregisterValueChange removes one.
+            // Removing the handler first keeps one subscription, however often this is called.
+            this.communicationProvider.ValueChange -= new EventHandler(this.OnSystemConfiguration);
             this.communicationProvider.ValueChange += new EventHandler(this.OnSystemConfiguration);
             this.communicationValueChangeRegistered = true;
         }
@@ -308,6 +320,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= new EventHandler(this.OnSystemConfiguration);
+            // Cleared so a later Loaded does not re-attach the handler.
+            this.communicationValueAvailableRegistered = false;
         }
 
         // **********************************************************
@@ -354,7 +368,8 @@ namespace TalsaLia.component.data
                 // display name.
                 if (this.AlternameResourceName != "")
                 {
-                    whichName = this.AlternameResourceName;
+                    // Its {0} takes the text between < and > in the communication name.
+                    whichName = string.Format(this.AlternameResourceName, System.Text.RegularExpressions.Regex.Match(this.communicationName, "<(.*?)>").Groups[1].Value);
                 }
                 string description = this.communicationProvider.getDescription(whichName);
                 if (description == "")

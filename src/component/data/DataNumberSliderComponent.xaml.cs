@@ -56,16 +56,19 @@ namespace TalsaLia.component.data
 
         /// <summary>
         /// OnUnloaded removes the provider subscriptions, so they are added again on every load, as
-        /// the flags record.
+        /// the flags record. A setter may have added one already, so each is removed before it is
+        /// added and one subscription stays.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (communicationValueAvailableRegistered)
             {
+                communicationProvider.ValueAvailable -= OnSystemConfiguration;
                 communicationProvider.ValueAvailable += OnSystemConfiguration;
             }
             if (communicationValueChangeRegistered)
             {
+                communicationProvider.ValueChange -= OnSystemConfiguration;
                 communicationProvider.ValueChange += OnSystemConfiguration;
             }
             // The value is pulled from the provider only on the first load; later loads rely on
@@ -107,8 +110,14 @@ namespace TalsaLia.component.data
         void OnTextBoxValueChange(object sender, EventArgs e)
         {
             // Assigning slider.Value raises OnSliderValueChanged when the value differs, which
-            // also writes to the provider and raises ValueChange.
+            // then writes to the provider and raises ValueChange, so this handler only does that
+            // when the slider kept its value.
+            double sliderValue = this.slider.Value;
             this.slider.Value = this.value.getValue();
+            if (this.slider.Value != sliderValue)
+            {
+                return;
+            }
 
             if (this.CommunicationName != null && this.CommunicationName != "" && !this.updating)
             {
@@ -156,7 +165,14 @@ namespace TalsaLia.component.data
         {
             set
             {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again, with the new provider's range.
+                if (communicationProvider != null)
+                {
+                    OnUnloaded(this, null);
+                }
                 communicationProvider = DataProvider.getProvider(value);
+                CommunicationName = communicationName;
             }
             get
             {
@@ -178,9 +194,8 @@ namespace TalsaLia.component.data
             set
             {
                 // Changing Minimum or Maximum lets WPF coerce the slider value, which raises
-                // ValueChanged. updating keeps that from writing to the provider. Set
-                // CommunicationProviderName before this, since the range and subscriptions come
-                // from whichever provider is current.
+                // ValueChanged. updating keeps that from writing to the provider. The range and
+                // subscriptions come from whichever provider is current.
                 updating = true;
                 communicationName = value;
                 if (communicationName != null && communicationName != "")
@@ -202,6 +217,7 @@ namespace TalsaLia.component.data
                         slider.Minimum = lum;
                         slider.Maximum = lux;
 
+                        communicationProvider.ValueAvailable -= OnSystemConfiguration;
                         communicationProvider.ValueAvailable += OnSystemConfiguration;
                         communicationValueAvailableRegistered = true;
 
@@ -244,6 +260,7 @@ namespace TalsaLia.component.data
 
         public void registerValueChange()
         {
+            communicationProvider.ValueChange -= OnSystemConfiguration;
             communicationProvider.ValueChange += OnSystemConfiguration;
             communicationValueChangeRegistered = true;
         }
@@ -255,6 +272,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= OnSystemConfiguration;
+            // Cleared so a later Loaded does not re-attach the handler.
+            communicationValueAvailableRegistered = false;
         }
 
         void OnToolTipOpening(object sender, ToolTipEventArgs e)
@@ -273,8 +292,12 @@ namespace TalsaLia.component.data
                     value.MinValue = lum;
                     value.MaxValue = lux;
 
+                    // A narrower range coerces the slider value; updating keeps that from being
+                    // written to the provider, as in the CommunicationName setter.
+                    updating = true;
                     slider.Minimum = lum;
                     slider.Maximum = lux;
+                    updating = false;
 
                     long dv = communicationProvider.getDefaultValue(communicationName);
 

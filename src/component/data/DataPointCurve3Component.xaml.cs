@@ -52,21 +52,26 @@ namespace TalsaLia.component.data
         }
         /// <summary>
         /// Loaded can fire again after Unloaded, so the flags record which provider subscriptions
-        /// to restore.
+        /// to restore. A setter may have made one already, so each is removed before it is added
+        /// and one subscription stays.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (communicationValueAvailableRegistered)
             {
+                communicationProvider.ValueAvailable -= OnSystemConfiguration;
                 communicationProvider.ValueAvailable += OnSystemConfiguration;
             }
             if (communicationValueChangeRegistered)
             {
+                communicationProvider.ValueChange -= OnSystemConfiguration;
                 communicationProvider.ValueChange += OnSystemConfiguration;
             }
             if (communicationSmoothRegistered)
             {
+                communicationProvider.ValueAvailable -= OnConfigurationChangeSmooth;
                 communicationProvider.ValueAvailable += OnConfigurationChangeSmooth;
+                communicationProvider.ValueChange -= OnConfigurationChangeSmooth;
                 communicationProvider.ValueChange += OnConfigurationChangeSmooth;
             }
             // Update value only on load (not persistent value, just prevent when only user modify the property before load ends)
@@ -138,12 +143,19 @@ namespace TalsaLia.component.data
                 }
                 return name;
             }
-            // Assign this before CommunicationName and CommunicationNameSmooth. Their setters
-            // subscribe to whichever provider is current at that moment.
+            // CommunicationName and CommunicationNameSmooth subscribe to whichever provider is
+            // current. Set after them, the new provider takes over: the old one's handlers are
+            // removed and the names are bound again.
             set
             {
+                if (communicationProvider != null)
+                {
+                    OnUnloaded(this, null);
+                }
                 // Provider name have changed so we must switch
                 communicationProvider = DataProvider.getProvider(value);
+                CommunicationName = communicationName;
+                CommunicationNameSmooth = communicationNameSmooth;
             }
         }
         public string CommunicationName
@@ -156,6 +168,7 @@ namespace TalsaLia.component.data
                 communicationName = value;
                 if (communicationName != null && communicationName != "" && communicationProvider != null)
                 {
+                    communicationProvider.ValueAvailable -= OnSystemConfiguration;
                     communicationProvider.ValueAvailable += OnSystemConfiguration;
                     communicationValueAvailableRegistered = true;
                     // Update visibility coniditon calculation received (see comment on CommunicationProviderName)
@@ -169,8 +182,13 @@ namespace TalsaLia.component.data
             set
             {
                 communicationNameSmooth = value;
-                // Cleared first, so a null or empty name keeps OnLoaded from subscribing the
-                // smoothing handler.
+                // Removed and cleared first, so a new name subscribes the smoothing handler once, and
+                // a null or empty name leaves none and keeps OnLoaded from subscribing it.
+                if (communicationSmoothRegistered && communicationProvider != null)
+                {
+                    communicationProvider.ValueAvailable -= OnConfigurationChangeSmooth;
+                    communicationProvider.ValueChange -= OnConfigurationChangeSmooth;
+                }
                 communicationSmoothRegistered = false;
                 if (communicationNameSmooth != null && communicationNameSmooth != "" && communicationProvider != null)
                 {
@@ -209,6 +227,7 @@ namespace TalsaLia.component.data
 
         public void registerValueChange()
         {
+            communicationProvider.ValueChange -= OnSystemConfiguration;
             communicationProvider.ValueChange += OnSystemConfiguration;
             communicationValueChangeRegistered = true;
         }
@@ -220,6 +239,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= OnSystemConfiguration;
+            // Cleared so a later Loaded does not re-attach the handler.
+            communicationValueAvailableRegistered = false;
         }
 
         private NumberBox[] numerbox = new NumberBox[3];

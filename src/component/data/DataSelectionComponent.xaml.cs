@@ -45,16 +45,19 @@ namespace TalsaLia.component.data
 
         /// <summary>
         /// OnUnloaded removes the provider subscriptions, so they are added again on every load.
-        /// The flags record which ones were made.
+        /// The flags record which ones were made. A setter may have added one already, so each is
+        /// removed before it is added and one subscription stays.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (communicationValueAvailableRegistered)
             {
+                communicationProvider.ValueAvailable -= OnSystemConfiguration;
                 communicationProvider.ValueAvailable += OnSystemConfiguration;
             }
             if (communicationValueChangeRegistered)
             {
+                communicationProvider.ValueChange -= OnSystemConfiguration;
                 communicationProvider.ValueChange += OnSystemConfiguration;
             }
             // The value is pulled from the provider only on the first load; later loads rely on
@@ -107,9 +110,9 @@ namespace TalsaLia.component.data
         /// <summary>
         /// Fills the list from item names held by the provider. A value "name:list" adds only the
         /// listed ids, where the list holds ids and inclusive ranges, so "mode:0,2-4" adds 0, 2, 3
-        /// and 4. Without a colon, ids are probed from 0 upward. "AUTO" takes the base name from
-        /// CommunicationName, so that must be set first. Nothing is added in the designer or for
-        /// null or empty input.
+        /// and 4. Without a colon, ids are probed from 0 upward. "AUTO" as the name, alone or before
+        /// the list, takes the base name from CommunicationName, so that must be set first. Nothing
+        /// is added in the designer or for null or empty input.
         /// </summary>
         public String FillSelectionItems
         {
@@ -135,7 +138,7 @@ namespace TalsaLia.component.data
                             throw new Exception("Unknown format: " + espn);
                         }
                         espn = k[0];
-                        if (value.ToUpper() == "AUTO" && CommunicationName != null && CommunicationName != "")
+                        if (k[0].ToUpper() == "AUTO" && CommunicationName != null && CommunicationName != "")
                         {
                             espn = CommunicationName;
                         }
@@ -211,7 +214,14 @@ namespace TalsaLia.component.data
         {
             set
             {
+                // Set after the name, the new provider takes over: the old one's handlers are
+                // removed and the name is bound again.
+                if (communicationProvider != null)
+                {
+                    OnUnloaded(this, null);
+                }
                 communicationProvider = DataProvider.getProvider(value);
+                CommunicationName = communicationName;
             }
             get
             {
@@ -232,13 +242,13 @@ namespace TalsaLia.component.data
             }
             set
             {
-                // Set CommunicationProviderName before this, because the subscription is made on
-                // whichever provider is current at this point.
+                // The subscription is made on whichever provider is current at this point.
                 communicationName = value;
                 if (communicationName != null && communicationName != "")
                 {
                     if (communicationProvider != null)
                     {
+                        communicationProvider.ValueAvailable -= OnSystemConfiguration;
                         communicationProvider.ValueAvailable += OnSystemConfiguration;
                         communicationValueAvailableRegistered = true;
 
@@ -279,6 +289,7 @@ namespace TalsaLia.component.data
         }
         public void registerValueChange()
         {
+            communicationProvider.ValueChange -= OnSystemConfiguration;
             communicationProvider.ValueChange += OnSystemConfiguration;
             communicationValueChangeRegistered = true;
         }
@@ -290,6 +301,8 @@ namespace TalsaLia.component.data
         public void unregisterValueAvailable()
         {
             communicationProvider.ValueAvailable -= OnSystemConfiguration;
+            // Cleared so a later Loaded does not re-attach the handler.
+            communicationValueAvailableRegistered = false;
         }
 
         void OnToolTipOpening(object sender, ToolTipEventArgs e)
