@@ -24,8 +24,9 @@ namespace TalsaLia.component
 						case XmlNodeType.Element: 
 							// An element without a name, such as an inline tag or an array item, adds
 							// its text to the string around it.
-							if ( reader.GetAttribute("name")!=null ) {
-								id = reader.GetAttribute("name");
+							string name = reader.GetAttribute("name");
+							if ( name!=null ) {
+								id = name;
 								strings[id] = "";
 							}
 							break;

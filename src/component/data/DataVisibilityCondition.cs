@@ -18,10 +18,10 @@ namespace TalsaLia.component.data
 			
 			if ( condition!=null && condition!="") {
 				// Only whole words are operators, so a variable such as Sys.COLOR keeps its name.
-				condition = Regex.Replace(condition, @"(?<![\w.])BITAND(?![\w.])", "&");
-				condition = Regex.Replace(condition, @"(?<![\w.])BITOR(?![\w.])", "|");
-				condition = Regex.Replace(condition, @"(?<![\w.])AND(?![\w.])", "&&");
-				condition = Regex.Replace(condition, @"(?<![\w.])OR(?![\w.])", "||");
+				condition = replaceWhole(condition, "BITAND", "&");
+				condition = replaceWhole(condition, "BITOR", "|");
+				condition = replaceWhole(condition, "AND", "&&");
+				condition = replaceWhole(condition, "OR", "||");
 				
 				this.condition = condition;
 				
@@ -54,7 +54,7 @@ namespace TalsaLia.component.data
 					string expr = condition;
 					foreach ( string variable in variableList ) {
 						// Whole names only, so Sys.level does not change the start of Sys.levelMax.
-						expr = Regex.Replace(expr, @"(?<![\w.])" + Regex.Escape(variable) + @"(?![\w.])", dataProvider.getValue(variable).ToString());
+						expr = replaceWhole(expr, variable, dataProvider.getValue(variable).ToString());
 					}
 					
 					ExpressionToken result = evaluator.Evaluate(expr, false);
@@ -63,6 +63,13 @@ namespace TalsaLia.component.data
 			}
 			
 			return defaultvalue;
+		}
+
+		/// <summary>
+		/// Replaces name where it stands whole, with no letter, digit, underscore or dot beside it.
+		/// </summary>
+		private static string replaceWhole(string text, string name, string replacement) {
+			return Regex.Replace(text, @"(?<![\w.])" + Regex.Escape(name) + @"(?![\w.])", replacement);
 		}
 	}
 }
