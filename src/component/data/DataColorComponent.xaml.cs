@@ -45,9 +45,8 @@ namespace TalsaLia.component.data
         private string communicationName;
 
         /// <summary>
-        /// Starts as the "default" provider. CommunicationProviderName replaces it, but handlers
-        /// already attached stay on the old provider, so the provider name has to be set before
-        /// CommunicationName.
+        /// Starts as the "default" provider. Handlers attach to the provider that is current when
+        /// CommunicationName is set; a provider set later takes them over.
         /// </summary>
         private IDataProvider communicationProvider;
 

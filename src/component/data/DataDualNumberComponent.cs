@@ -200,11 +200,11 @@ namespace TalsaLia.component.data {
 			if ( communicationName1!=null && communicationName1!="" ) {
 				long min = communicationProvider.getMinValue(communicationName1);
 				long max = communicationProvider.getMaxValue(communicationName1);
-				long defa = communicationProvider.getDefaultValue(communicationName1);
+				long defaultValue = communicationProvider.getDefaultValue(communicationName1);
 				if ( InputType1=="servo" ) {
 					min/=2;
 					max/=2;
-					defa/=2;
+					defaultValue/=2;
 				}
 				string resName = communicationName1;
 				if ( AlternameResourceName!="" ) {
@@ -214,7 +214,7 @@ namespace TalsaLia.component.data {
 				if ( desc=="" ) {
 					desc = VALLATECControlManager.getText("TOOLTIP_MISSING");
 				}
-				value1.setToolTip(desc, communicationProvider.getName(resName), VALLATECControlManager.getText("TOOLTIP_DEFAULT")+" "+defa+"\r"+VALLATECControlManager.getText("TOOLTIP_RANGE")+" "+min+".."+max);
+				value1.setToolTip(desc, communicationProvider.getName(resName), VALLATECControlManager.getText("TOOLTIP_DEFAULT")+" "+defaultValue+"\r"+VALLATECControlManager.getText("TOOLTIP_RANGE")+" "+min+".."+max);
 			}
 		}
 		
@@ -225,11 +225,11 @@ namespace TalsaLia.component.data {
 			if ( communicationName2!=null && communicationName2!="" ) {
 				long min = communicationProvider.getMinValue(communicationName2);
 				long max = communicationProvider.getMaxValue(communicationName2);
-				long defa = communicationProvider.getDefaultValue(communicationName2);
+				long defaultValue = communicationProvider.getDefaultValue(communicationName2);
 				if ( InputType2=="servo" ) {
 					min/=2;
 					max/=2;
-					defa/=2;
+					defaultValue/=2;
 				}
 				string resName = communicationName2;
 				if ( AlternameResourceName!="" ) {
@@ -239,7 +239,7 @@ namespace TalsaLia.component.data {
 				if ( desc=="" ) {
 					desc = VALLATECControlManager.getText("TOOLTIP_MISSING");
 				}
-				value2.setToolTip(desc, communicationProvider.getName(resName), VALLATECControlManager.getText("TOOLTIP_DEFAULT")+" "+defa+"\r"+VALLATECControlManager.getText("TOOLTIP_RANGE")+" "+min+".."+max);
+				value2.setToolTip(desc, communicationProvider.getName(resName), VALLATECControlManager.getText("TOOLTIP_DEFAULT")+" "+defaultValue+"\r"+VALLATECControlManager.getText("TOOLTIP_RANGE")+" "+min+".."+max);
 			}
 		}
 

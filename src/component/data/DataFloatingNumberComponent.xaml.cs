@@ -289,8 +289,7 @@ namespace TalsaLia.component.data
         /// <returns>The result of the visibility condition.</returns>
         public bool getVisibilityConditionResult()
         {
-            bool rslt = this.visibilityConditionCalculation.calculate(this.communicationProvider, true);
-            return rslt;
+            return this.visibilityConditionCalculation.calculate(this.communicationProvider, true);
         }
 
         /// <summary>

@@ -134,8 +134,8 @@ namespace TalsaLia.component.data
 
         private static void OnInputNameChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            DataNumberSliderComponent ni = (DataNumberSliderComponent)source;
-            ni.InputName = (String)e.NewValue;
+            DataNumberSliderComponent component = (DataNumberSliderComponent)source;
+            component.InputName = (String)e.NewValue;
         }
 
         public string InputName
@@ -205,17 +205,17 @@ namespace TalsaLia.component.data
                         // The provider range is cast to int and applied to the fields, the number
                         // box and the slider, so setValue clamps to it. This replaces any range
                         // set through CommunicationMinValue or CommunicationMaxValue.
-                        int lum = (int)communicationProvider.getMinValue(communicationName);
-                        int lux = (int)communicationProvider.getMaxValue(communicationName);
+                        int min = (int)communicationProvider.getMinValue(communicationName);
+                        int max = (int)communicationProvider.getMaxValue(communicationName);
 
-                        minValue = lum;
-                        maxValue = lux;
+                        minValue = min;
+                        maxValue = max;
 
-                        this.value.MinValue = lum;
-                        this.value.MaxValue = lux;
+                        this.value.MinValue = min;
+                        this.value.MaxValue = max;
 
-                        slider.Minimum = lum;
-                        slider.Maximum = lux;
+                        slider.Minimum = min;
+                        slider.Maximum = max;
 
                         communicationProvider.ValueAvailable -= OnSystemConfiguration;
                         communicationProvider.ValueAvailable += OnSystemConfiguration;
@@ -284,70 +284,70 @@ namespace TalsaLia.component.data
                 {
                     // The range is re-read each time the tooltip opens, so a range changed in the
                     // provider is picked up here.
-                    int lum = (int)communicationProvider.getMinValue(communicationName);
-                    int lux = (int)communicationProvider.getMaxValue(communicationName);
-                    minValue = lum;
-                    maxValue = lux;
+                    int min = (int)communicationProvider.getMinValue(communicationName);
+                    int max = (int)communicationProvider.getMaxValue(communicationName);
+                    minValue = min;
+                    maxValue = max;
 
-                    value.MinValue = lum;
-                    value.MaxValue = lux;
+                    value.MinValue = min;
+                    value.MaxValue = max;
 
                     // A narrower range coerces the slider value; updating keeps that from being
                     // written to the provider, as in the CommunicationName setter.
                     updating = true;
-                    slider.Minimum = lum;
-                    slider.Maximum = lux;
+                    slider.Minimum = min;
+                    slider.Maximum = max;
                     updating = false;
 
-                    long dv = communicationProvider.getDefaultValue(communicationName);
+                    long defaultValue = communicationProvider.getDefaultValue(communicationName);
 
                     // For InputType "servo" the tooltip shows halved numbers while the stored
                     // range stays as is. Integer division turns range 0..255 with default 127 into
                     // 0..127 and 63.
                     if (InputType == "servo")
                     {
-                        lum = lum / 2;
-                        lux = lux / 2;
-                        dv = dv / 2;
+                        min = min / 2;
+                        max = max / 2;
+                        defaultValue = defaultValue / 2;
                     }
 
-                    string tunit = "";
+                    string unit = "";
                     if (this.Unit != null && this.Unit != "")
                     {
-                        tunit = this.Unit + " ";
+                        unit = this.Unit + " ";
                     }
 
-                    string r = communicationName;
+                    string resourceName = communicationName;
                     if (this.AlternameResourceName != "")
                     {
-                        r = this.AlternameResourceName;
+                        resourceName = this.AlternameResourceName;
                     }
-                    string h = communicationProvider.getDescription(r);
-                    string n = communicationProvider.getName(r);
+                    string description = communicationProvider.getDescription(resourceName);
+                    string name = communicationProvider.getName(resourceName);
                     // "\r" puts the range on a second line below the default.
-                    string ruang = VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + dv + tunit + "\r" +
-                        VALLATECControlManager.getText("TOOLTIP_RANGE") + " " + lum + ".." + lux + tunit;
-                    if (h == "")
+                    string footer = VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + defaultValue + unit + "\r" +
+                        VALLATECControlManager.getText("TOOLTIP_RANGE") + " " + min + ".." + max + unit;
+                    if (description == "")
                     {
-                        h = VALLATECControlManager.getText("TOOLTIP_MISSING");
+                        description = VALLATECControlManager.getText("TOOLTIP_MISSING");
                     }
-                    value.setToolTip(h, n, ruang);
-                    slider.ToolTip = UITool.createTooltip(h, n, ruang, 220);
+                    value.setToolTip(description, name, footer);
+                    slider.ToolTip = UITool.createTooltip(description, name, footer, 220);
                 }
                 catch (Exception)
                 {
-                    string r = communicationName;
+                    string resourceName = communicationName;
                     if (this.AlternameResourceName != "")
                     {
-                        r = this.AlternameResourceName;
+                        resourceName = this.AlternameResourceName;
                     }
-                    string h = communicationProvider.getDescription(r);
-                    if (h == "")
+                    string description = communicationProvider.getDescription(resourceName);
+                    if (description == "")
                     {
-                        h = VALLATECControlManager.getText("TOOLTIP_MISSING");
+                        description = VALLATECControlManager.getText("TOOLTIP_MISSING");
                     }
-                    value.setToolTip(h, communicationProvider.getName(r), "");
-                    slider.ToolTip = UITool.createTooltip(h, communicationProvider.getName(r), "", 220);
+                    value.setToolTip(description, communicationProvider.getName(resourceName), "");
+                    slider.ToolTip = UITool.createTooltip(description, communicationProvider.getName(resourceName), "", 220);
                 }
             }
         }

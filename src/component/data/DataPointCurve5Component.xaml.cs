@@ -29,23 +29,21 @@ namespace TalsaLia.component.data
             // PointMaxValue is assigned.
             pointcurve.PointMaxValue = 100;
             // Create numberbox array
-            numerbox[0] = point1;
-            numerbox[1] = point2;
-            numerbox[2] = point3;
-            numerbox[3] = point4;
-            numerbox[4] = point5;
+            numberBoxes[0] = point1;
+            numberBoxes[1] = point2;
+            numberBoxes[2] = point3;
+            numberBoxes[3] = point4;
+            numberBoxes[4] = point5;
             // Register events
-            for (int i = 0; i < numerbox.Length; i++)
+            for (int i = 0; i < numberBoxes.Length; i++)
             {
-                numerbox[i].ValueChange += OnValueChange;
-                numerbox[i].ToolTipSetup += new System.Windows.Controls.ToolTipEventHandler(OnToolTipOpening);
+                numberBoxes[i].ValueChange += OnValueChange;
+                numberBoxes[i].ToolTipSetup += new System.Windows.Controls.ToolTipEventHandler(OnToolTipOpening);
                 // Gives each box a placeholder tooltip. The real text is filled in by
                 // OnToolTipOpening when a tooltip opens.
-                numerbox[i].setToolTip(" ", "", "");
+                numberBoxes[i].setToolTip(" ", "", "");
             }
-            // New communication variable
             AlternameResourceName = "";
-            // New communication variable
             AutoUpdateOnLoad = VALLATECControlManager.AUTOUPDATE_ONLOAD;
             // Register provider
             communicationProvider = DataProvider.getProvider("default");
@@ -245,16 +243,16 @@ namespace TalsaLia.component.data
             communicationValueAvailableRegistered = false;
         }
 
-        private NumberBox[] numerbox = new NumberBox[5];
+        private NumberBox[] numberBoxes = new NumberBox[5];
         private void OnToolTipOpening(object sender, System.Windows.Controls.ToolTipEventArgs e)
         {
             if (communicationName != null && communicationName != "")
             {
                 // Stays 1 if the sender is not one of the boxes.
                 int point = 1;
-                for (int ctr = 0; ctr < numerbox.Length; ctr++)
+                for (int ctr = 0; ctr < numberBoxes.Length; ctr++)
                 {
-                    if (sender == numerbox[ctr])
+                    if (sender == numberBoxes[ctr])
                     {
                         point = ctr + 1;
                         break;
@@ -282,9 +280,9 @@ namespace TalsaLia.component.data
 
                 // Every box gets the hovered point's text, so all five tooltips describe the same
                 // point until another one opens.
-                for (int ctr = 0; ctr < numerbox.Length; ctr++)
+                for (int ctr = 0; ctr < numberBoxes.Length; ctr++)
                 {
-                    numerbox[ctr].setToolTip(description , communicationProvider.getName(name + ".point" + point.ToString()), VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + defaultValue.ToString() + "\r");
+                    numberBoxes[ctr].setToolTip(description , communicationProvider.getName(name + ".point" + point.ToString()), VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + defaultValue.ToString() + "\r");
                 }
             }
         }
@@ -307,7 +305,7 @@ namespace TalsaLia.component.data
             // Get data from provider
             if (CommunicationName != null && CommunicationName != "" && communicationProvider != null)
             {
-                for (int ctr = 1; ctr <= numerbox.Length; ctr++)
+                for (int ctr = 1; ctr <= numberBoxes.Length; ctr++)
                 {
                     // The provider value is cast to int before it reaches the box. The curve is
                     // then fed from the box, so both show the same value.
@@ -347,7 +345,7 @@ namespace TalsaLia.component.data
         {
             if (CommunicationName != null && CommunicationName != "")
             {
-                for (int ctr = 1; ctr <= numerbox.Length; ctr++)
+                for (int ctr = 1; ctr <= numberBoxes.Length; ctr++)
                 {
                     communicationProvider.setValue(CommunicationName + ".point" + ctr.ToString(), getValue(ctr));
                     // Set point curve
@@ -365,11 +363,11 @@ namespace TalsaLia.component.data
         }
         public int getValue(int point)
         {
-            return numerbox[point - 1].getValue();
+            return numberBoxes[point - 1].getValue();
         }
         public void setValue(int point, int value)
         {
-            numerbox[point - 1].setValue(value);
+            numberBoxes[point - 1].setValue(value);
         }
         /// <summary>
         /// The getter reads the first box only. The setter keeps the curve and all five boxes on
@@ -377,36 +375,36 @@ namespace TalsaLia.component.data
         /// </summary>
         public int PointMinValue
         {
-            get { return numerbox[0].MinValue; }
+            get { return numberBoxes[0].MinValue; }
             set
             {
                 pointcurve.PointMinValue = value;
-                for (int ctr = 0; ctr < numerbox.Length; ctr++)
+                for (int ctr = 0; ctr < numberBoxes.Length; ctr++)
                 {
-                    numerbox[ctr].MinValue = value;
+                    numberBoxes[ctr].MinValue = value;
                 }
             }
         }
         public int PointMaxValue
         {
-            get { return numerbox[0].MaxValue; }
+            get { return numberBoxes[0].MaxValue; }
             set
             {
                 pointcurve.PointMaxValue = value;
-                for (int ctr = 0; ctr < numerbox.Length; ctr++)
+                for (int ctr = 0; ctr < numberBoxes.Length; ctr++)
                 {
-                    numerbox[ctr].MaxValue = value;
+                    numberBoxes[ctr].MaxValue = value;
                 }
             }
         }
         public string Unit
         {
-            get { return numerbox[0].Unit; }
+            get { return numberBoxes[0].Unit; }
             set
             {
-                for (int ctr = 0; ctr < numerbox.Length; ctr++)
+                for (int ctr = 0; ctr < numberBoxes.Length; ctr++)
                 {
-                    numerbox[ctr].Unit = value;
+                    numberBoxes[ctr].Unit = value;
                 }
             }
         }

@@ -91,8 +91,8 @@ namespace TalsaLia.component.data
 
         private static void OnInputNameChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            DataSelectionComponent ni = (DataSelectionComponent)source;
-            ni.InputName = (String)e.NewValue;
+            DataSelectionComponent component = (DataSelectionComponent)source;
+            component.InputName = (String)e.NewValue;
         }
 
         public string InputName
@@ -124,46 +124,46 @@ namespace TalsaLia.component.data
             {
                 if (value != null && value != "" && !UITool.isInDesigner)
                 {
-                    String espn = value;
+                    String baseName = value;
                     if (value.ToUpper() == "AUTO" && CommunicationName != null && CommunicationName != "")
                     {
-                        espn = CommunicationName;
+                        baseName = CommunicationName;
                     }
-                    if (espn.Contains(":"))
+                    if (baseName.Contains(":"))
                     {
-                        String[] k = espn.Split(':');
+                        String[] parts = baseName.Split(':');
                         // More than one colon is rejected.
-                        if (k.Length != 2)
+                        if (parts.Length != 2)
                         {
-                            throw new Exception("Unknown format: " + espn);
+                            throw new Exception("Unknown format: " + baseName);
                         }
-                        espn = k[0];
-                        if (k[0].ToUpper() == "AUTO" && CommunicationName != null && CommunicationName != "")
+                        baseName = parts[0];
+                        if (parts[0].ToUpper() == "AUTO" && CommunicationName != null && CommunicationName != "")
                         {
-                            espn = CommunicationName;
+                            baseName = CommunicationName;
                         }
 
-                        String[] v = k[1].Split(',');
-                        foreach (String varr in v)
+                        String[] ids = parts[1].Split(',');
+                        foreach (String id in ids)
                         {
 
-                            if (varr.Contains("-"))
+                            if (id.Contains("-"))
                             {
-                                String[] vv = varr.Split('-');
-                                if (vv.Length != 2)
+                                String[] range = id.Split('-');
+                                if (range.Length != 2)
                                 {
-                                    throw new Exception("Unknown format: " + varr);
+                                    throw new Exception("Unknown format: " + id);
                                 }
                                 // A range whose start exceeds its end adds nothing, and
                                 // non-numeric parts make Convert.ToInt32 throw.
-                                for (int vvi = Convert.ToInt32(vv[0]); vvi <= Convert.ToInt32(vv[1]); vvi++)
+                                for (int itemId = Convert.ToInt32(range[0]); itemId <= Convert.ToInt32(range[1]); itemId++)
                                 {
-                                    addSelectionItem(espn, Convert.ToInt32(vvi));
+                                    addSelectionItem(baseName, itemId);
                                 }
                             }
                             else
                             {
-                                addSelectionItem(espn, Convert.ToInt32(varr));
+                                addSelectionItem(baseName, Convert.ToInt32(id));
                             }
                         }
                     }
@@ -173,9 +173,9 @@ namespace TalsaLia.component.data
                         // upward, probing stops at the first id with no name, so ids 0, 1, 2 and 4
                         // yield only 0, 1 and 2.
                         int i = 0;
-                        addSelectionItem(espn, i);
+                        addSelectionItem(baseName, i);
                         i++;
-                        while (addSelectionItem(espn, i))
+                        while (addSelectionItem(baseName, i))
                         {
                             i++;
                         }
@@ -311,34 +311,34 @@ namespace TalsaLia.component.data
             {
                 // The default is shown as the text of the item whose key equals it. With no match,
                 // the default text stays empty.
-                long dv = communicationProvider.getDefaultValue(communicationName);
+                long defaultValue = communicationProvider.getDefaultValue(communicationName);
 
-                string dvs = "";
-                foreach (SelectionItem s in selector.Items)
+                string defaultText = "";
+                foreach (SelectionItem item in selector.Items)
                 {
-                    if (s.key == dv)
+                    if (item.key == defaultValue)
                     {
-                        dvs = s.text;
+                        defaultText = item.text;
                         break;
                     }
                 }
 
-                string h = "";
-                string r = communicationName;
+                string description = "";
+                string resourceName = communicationName;
                 // AlternameResourceName only redirects the description and name lookups; the value
                 // is still read and written under CommunicationName.
                 if (this.AlternameResourceName != "")
                 {
-                    r = this.AlternameResourceName;
+                    resourceName = this.AlternameResourceName;
                 }
-                h = communicationProvider.getDescription(r);
+                description = communicationProvider.getDescription(resourceName);
 
-                if (h == "")
+                if (description == "")
                 {
-                    h = VALLATECControlManager.getText("TOOLTIP_MISSING");
+                    description = VALLATECControlManager.getText("TOOLTIP_MISSING");
                 }
-                selector.ToolTip = UITool.createTooltip(h, communicationProvider.getName(r),
-                    VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + dvs, 220);
+                selector.ToolTip = UITool.createTooltip(description, communicationProvider.getName(resourceName),
+                    VALLATECControlManager.getText("TOOLTIP_DEFAULT") + " " + defaultText, 220);
 
             }
         }
@@ -433,11 +433,11 @@ namespace TalsaLia.component.data
         }
         public void addItem(long key, String text)
         {
-            SelectionItem it = new SelectionItem();
-            it.key = key;
-            it.text = text;
+            SelectionItem item = new SelectionItem();
+            item.key = key;
+            item.text = text;
 
-            selector.Items.Add(it);
+            selector.Items.Add(item);
         }
 
         public int getItemCount()
