@@ -114,15 +114,15 @@ namespace TalsaLia.component
 			border.Height = IMAGE_HEIGHT;
 			border.Width = IMAGE_HEIGHT;
 
-			Image dummy = new Image();
-			dummy.HorizontalAlignment = HorizontalAlignment.Stretch;
-			dummy.VerticalAlignment = VerticalAlignment.Stretch;
-			dummy.Stretch = Stretch.UniformToFill;
-			dummy.SnapsToDevicePixels = true;
-			dummy.ClipToBounds = true;
-			RenderOptions.SetBitmapScalingMode(dummy, BitmapScalingMode.HighQuality);
-			dummy.Source = image;
-			border.Child = dummy;
+			Image icon = new Image();
+			icon.HorizontalAlignment = HorizontalAlignment.Stretch;
+			icon.VerticalAlignment = VerticalAlignment.Stretch;
+			icon.Stretch = Stretch.UniformToFill;
+			icon.SnapsToDevicePixels = true;
+			icon.ClipToBounds = true;
+			RenderOptions.SetBitmapScalingMode(icon, BitmapScalingMode.HighQuality);
+			icon.Source = image;
+			border.Child = icon;
 
 			Item item = new Item();
 			item.id = id;
@@ -174,7 +174,7 @@ namespace TalsaLia.component
 			p.Orientation = Orientation.Vertical;
 			p.VerticalAlignment = VerticalAlignment.Top;
 			if ( items.Count>0 ) {
-				p.Tag = (Item) items[items.Count-1].Tag;
+				p.Tag = items[items.Count-1].Tag;
 			}
 
 			Grid g = new Grid();
@@ -214,8 +214,8 @@ namespace TalsaLia.component
 				ClippingBorder clippingBorder = items[i];
 				Item item = (Item) clippingBorder.Tag;
 				if ( item.id==id ) {
-					Image border = clippingBorder.Child as Image;
-					border.Source = image;
+					Image icon = clippingBorder.Child as Image;
+					icon.Source = image;
 					return;
 				}
 			}
@@ -329,8 +329,7 @@ namespace TalsaLia.component
 				return;
 			}
 			
-			object recipt = getClippingBorder(sender).Tag;
-			Item item = (Item) recipt;
+			Item item = (Item) getClippingBorder(sender).Tag;
 			Item dragElement = (Item) e.Data.GetData("TOOLBAR_ITEM");
 			if ( item.dragGroup!=dragElement.dragGroup ) {
 				e.Effects = DragDropEffects.None;
@@ -340,8 +339,7 @@ namespace TalsaLia.component
 		void OnDrop(object sender, System.Windows.DragEventArgs e) {
 			if ( e.Data.GetDataPresent("TOOLBAR_ITEM") ) {
 				Item dragItem = (Item) e.Data.GetData("TOOLBAR_ITEM");
-				object dropLocation = getClippingBorder(sender).Tag;
-				Item dropItem = (Item) dropLocation;
+				Item dropItem = (Item) getClippingBorder(sender).Tag;
 				if ( Drag!=null ) {
 					DragEventArgs dea = new DragEventArgs();
 					dea.dragGroup = dragItem.dragGroup;

@@ -40,9 +40,9 @@ namespace TalsaLia.dialog
 		
 		private void OnActivated(object sender, EventArgs e)
 		{
-            ScaleTransform SCALE = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
+            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
 
-            this.windowBorder.RenderTransform = SCALE;
+            this.windowBorder.RenderTransform = scaleTransform;
             this.Width = this.ActualWidth * VALLATECControlManager.SCALE;
         	this.Height = this.ActualHeight * VALLATECControlManager.SCALE;            
             this.UpdateLayout();			

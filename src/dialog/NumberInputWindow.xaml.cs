@@ -32,11 +32,11 @@ namespace TalsaLia.dialog
 
 		private void OnActivated(object sender, EventArgs e)
 		{
-            ScaleTransform SCALE = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
+            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
 
             // RenderTransform leaves the layout size unchanged, so the window is enlarged to
             // match; at SCALE 2 a 300-high layout becomes 600.
-            this.windowBorder.RenderTransform = SCALE;
+            this.windowBorder.RenderTransform = scaleTransform;
             this.Width = this.ActualWidth * VALLATECControlManager.SCALE;
         	this.Height = this.ActualHeight * VALLATECControlManager.SCALE;            
             this.UpdateLayout();          

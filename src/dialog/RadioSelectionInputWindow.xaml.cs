@@ -34,11 +34,11 @@ namespace TalsaLia.dialog
 		
 		private void OnActivated(object sender, EventArgs e)
 		{
-            ScaleTransform SCALE = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
+            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
 
             // RenderTransform scales only the drawing and not the layout size, so the window is
             // enlarged by the same factor; at SCALE 1.5 a 400-wide layout becomes 600.
-            this.windowBorder.RenderTransform = SCALE;
+            this.windowBorder.RenderTransform = scaleTransform;
             this.Width = this.ActualWidth * VALLATECControlManager.SCALE;
         	this.Height = this.ActualHeight * VALLATECControlManager.SCALE;            
             this.UpdateLayout();          
@@ -125,17 +125,17 @@ namespace TalsaLia.dialog
         public string getSelection()
         {
             // Returns the Tag of the checked button, or an empty string when no button is checked.
-            string rbset = "";
+            string selection = "";
              foreach (UIElement cg in this.selectionList.Children)
             {
                 if (cg is RadioButton)
                 {
                     RadioButton c = (RadioButton)cg;
-                    if (c.IsChecked.Value) { rbset = c.Tag.ToString();}
+                    if (c.IsChecked.Value) { selection = c.Tag.ToString();}
                 }
             }        	
         	
-            return rbset; 
+            return selection; 
         }  
 		
 		public void setSelection(string key)

@@ -50,11 +50,11 @@ namespace TalsaLia.dialog
 		
 		private void OnActivated(object sender, EventArgs e)
 		{
-            ScaleTransform SCALE = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
+            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
 
             // The drawing is scaled, and the window size is multiplied by the same factor to match
             // it.
-            this.windowBorder.RenderTransform = SCALE;
+            this.windowBorder.RenderTransform = scaleTransform;
             this.Width = this.ActualWidth * VALLATECControlManager.SCALE;
         	this.Height = this.ActualHeight * VALLATECControlManager.SCALE;            
             this.UpdateLayout();            

@@ -33,11 +33,11 @@ namespace TalsaLia.dialog
 		
 		private void OnActivated(object sender, EventArgs e)
 		{
-            ScaleTransform SCALE = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
+            ScaleTransform scaleTransform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);                          
 
             // Only the drawing is scaled, so the window size is multiplied by the same factor to
             // fit it.
-            this.windowBorder.RenderTransform = SCALE;
+            this.windowBorder.RenderTransform = scaleTransform;
             this.Width = this.ActualWidth * VALLATECControlManager.SCALE;
         	this.Height = this.ActualHeight * VALLATECControlManager.SCALE;            
             this.UpdateLayout();          
