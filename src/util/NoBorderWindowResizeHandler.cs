@@ -178,27 +178,27 @@ namespace TalsaLia.util
                 {
                     // Start position plus mouse travel: Left 100, pressed at X 300, now at X 340,
                     // gives Left 140. Negative results clamp to 0.
-                    double deltaX = orgLeft + cur.X - pos.X ;
-                    double deltaY = orgTop + cur.Y - pos.Y ;
+                    double newLeft = orgLeft + cur.X - pos.X ;
+                    double newTop = orgTop + cur.Y - pos.Y ;
 
-                    if (deltaX < 0)
+                    if (newLeft < 0)
                     {
-                        deltaX = 0;
+                        newLeft = 0;
                     }
 
-                    if (deltaY < 0)
+                    if (newTop < 0)
                     {
-                        deltaY = 0;
+                        newTop = 0;
                     }
 
-                    window.Left = deltaX;
-                    window.Top = deltaY;
+                    window.Left = newLeft;
+                    window.Top = newTop;
 
 
                     // Top and Left are capped at the working-area size, converted from pixels,
                     // minus 10, so the top-left corner stays at least 10 units inside that size.
-                    System.Drawing.Rectangle t = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(window).Handle).WorkingArea;
-                    Point bottom = UITool.realPixelsToWpf(Window.GetWindow(window), new Point(t.Width, t.Height ));
+                    System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(window).Handle).WorkingArea;
+                    Point bottom = UITool.realPixelsToWpf(Window.GetWindow(window), new Point(workingArea.Width, workingArea.Height ));
 
                     if (window.Top > bottom.Y - 10)
                     {
@@ -217,14 +217,14 @@ namespace TalsaLia.util
             if( currentCursor == Cursors.SizeWE ||  currentCursor == Cursors.SizeNWSE)
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Point temp = Mouse.GetPosition(window);
-                if (temp != pos)
+                Point mousePos = Mouse.GetPosition(window);
+                if (mousePos != pos)
                 {
                     // Width 400, pressed at X 398, now at X 450, gives 452. Values not above
                     // MinWidth are skipped. SizeNWSE runs both this and the height block.
-                    double deltaWidth = orgWidth + temp.X - pos.X;   
-                    if( deltaWidth > window.MinWidth )
-                    window.Width = deltaWidth;   
+                    double newWidth = orgWidth + mousePos.X - pos.X;   
+                    if( newWidth > window.MinWidth )
+                    window.Width = newWidth;   
                 }
 
             }
@@ -233,12 +233,12 @@ namespace TalsaLia.util
             if (currentCursor == Cursors.SizeNS || currentCursor == Cursors.SizeNWSE)
             if (e.LeftButton == MouseButtonState.Pressed)
             {
-                Point temp = Mouse.GetPosition(window);
-                if (temp != pos)
+                Point mousePos = Mouse.GetPosition(window);
+                if (mousePos != pos)
                 {
-                    double deltaHeight = orgHeight + temp.Y - pos.Y; 
-					if( deltaHeight > window.MinHeight )
-                    window.Height = deltaHeight;
+                    double newHeight = orgHeight + mousePos.Y - pos.Y; 
+					if( newHeight > window.MinHeight )
+                    window.Height = newHeight;
                 }
             }
 

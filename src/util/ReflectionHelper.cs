@@ -34,8 +34,7 @@ namespace TalsaLia.util
                     }
                     else if (refField.field.FieldType.Name == "Int64")
                     {
-                        long newValue = value;
-                        refField.field.SetValue(refField.instance, newValue);
+                        refField.field.SetValue(refField.instance, value);
                        
                         ret = true;
                     }
@@ -179,12 +178,12 @@ namespace TalsaLia.util
                     for (int i = 0; arr != null && i < arr.Length; i++)
                     {
                         object inst = arr.GetValue(i);
-                        valueDict =valueDict  = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name + "." + i.ToString(), inst)).ToDictionary(e => e.Key, e => e.Value); ;
+                        valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name + "." + i.ToString(), inst)).ToDictionary(e => e.Key, e => e.Value);
                     }
                 }
                 else if (type.IsClass && !fieldinfo.IsStatic)
                 {
-                    valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name, fieldinfo.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value); ;
+                    valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name, fieldinfo.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
                 }
                 else if( !fieldinfo.IsStatic )
                 {

@@ -88,7 +88,7 @@ namespace TalsaLia.util {
 				// changes the target of every overload that takes no assembly argument; setting
 				// null makes the next read compute it again.
 				if (ASSEMBLYNAME == null) {
-					ASSEMBLYNAME = Assembly.GetExecutingAssembly().GetName().Name; ;
+					ASSEMBLYNAME = Assembly.GetExecutingAssembly().GetName().Name;
 				}
 				return ASSEMBLYNAME;
 			}
@@ -302,7 +302,7 @@ namespace TalsaLia.util {
 				new float[] { 0, (float)contrast, 0, 0, 0 }, // scale green
 				new float[] { 0, 0, (float)contrast, 0, 0 }, // scale blue
 				new float[] { 0, 0, 0, (float)gamma, 0 }, // scale alpha
-				new float[] { (float)adjustedBrightness, (float)adjustedBrightness, (float)adjustedBrightness, 0, 1}}; //translate
+				new float[] { adjustedBrightness, adjustedBrightness, adjustedBrightness, 0, 1}}; //translate
 			// New ImageAttributes Class
 			System.Drawing.Imaging.ImageAttributes imageAttributes = new System.Drawing.Imaging.ImageAttributes();
 			imageAttributes.ClearColorMatrix();
