@@ -156,17 +156,17 @@ namespace TalsaLia.util
         /// non-static fields are parsed from their text, so text that is not an integer throws.
         /// Null fields and elements add nothing. A duplicate key throws from Add or ToDictionary.
         /// </summary>
-        public static Dictionary<string, long> analyse(string prefix, object ana)
+        public static Dictionary<string, long> analyse(string prefix, object config)
                  
         {
             Dictionary<string, long> valueDict = new Dictionary<string, long>();
             // A null field or array element has no leaves.
-            if (ana == null)
+            if (config == null)
             {
                 return valueDict;
             }
 
-            FieldInfo[] fields = ana.GetType().GetFields();
+            FieldInfo[] fields = config.GetType().GetFields();
             foreach (FieldInfo fieldinfo in fields)
             {
                 
@@ -174,7 +174,7 @@ namespace TalsaLia.util
 
                 if (type.IsArray)
                 {
-                    Array arr = (Array)fieldinfo.GetValue(ana);
+                    Array arr = (Array)fieldinfo.GetValue(config);
                     for (int i = 0; arr != null && i < arr.Length; i++)
                     {
                         object inst = arr.GetValue(i);
@@ -183,13 +183,13 @@ namespace TalsaLia.util
                 }
                 else if (type.IsClass && !fieldinfo.IsStatic)
                 {
-                    valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name, fieldinfo.GetValue(ana))).ToDictionary(e => e.Key, e => e.Value);
+                    valueDict = valueDict.Concat(analyse(prefix + "." + fieldinfo.Name, fieldinfo.GetValue(config))).ToDictionary(e => e.Key, e => e.Value);
                 }
                 else if( !fieldinfo.IsStatic )
                 {
                     string attributname = prefix + "." + fieldinfo.Name;
                     attributname = attributname.Trim(new char[] { '.' });
-                    valueDict.Add(attributname, Convert.ToInt64(fieldinfo.GetValue(ana).ToString()));
+                    valueDict.Add(attributname, Convert.ToInt64(fieldinfo.GetValue(config).ToString()));
                 }
 
             }

@@ -206,7 +206,7 @@ namespace TalsaLia.util {
 		public static T findLogicalChildrenWithTag<T>(DependencyObject depObj, string Tag) where T : DependencyObject {
 			foreach (T d in findLogicalChildren<T>(depObj)) {
 				if (d is FrameworkElement) {
-					FrameworkElement fe = (FrameworkElement)(object)d;
+					FrameworkElement fe = d as FrameworkElement;
 					if (fe.Tag != null && fe.Tag.ToString() == Tag) {
 						return d;
 					}
