@@ -127,7 +127,7 @@ namespace TalsaLia.component.data {
 		public string CommunicationName2 { 
 			set { 
 				communicationName2 = value;
-				if ( communicationName2!=null && communicationName2!="" ) {
+				if ( communicationName2!=null && communicationName2!="" && communicationProvider!=null ) {
 					value2.MinValue = (int)communicationProvider.getMinValue(communicationName2);
 					value2.MaxValue = (int)communicationProvider.getMaxValue(communicationName2);
 					communicationProvider.ValueAvailable -= OnSystemConfiguration;
