@@ -117,6 +117,13 @@ namespace TalsaLia.util {
 			return (int)map((double)x, (double)in_min, (double)in_max, (double)out_min, (double)out_max);
 		}
 		/// <summary>
+		/// The alternate resource name with its {0} filled by the text between < and > in the
+		/// communication name, or by "" when it has none.
+		/// </summary>
+		public static string formatAlternateName(string alternateName, string communicationName) {
+			return string.Format(alternateName, System.Text.RegularExpressions.Regex.Match(communicationName, "<(.*?)>").Groups[1].Value);
+		}
+		/// <summary>
 		/// Returns null when text is null or empty. An empty header or footer adds no block. Font
 		/// size is 14.4 times SCALE, so at SCALE 1.5 it is 21.6.
 		/// </summary>

@@ -341,9 +341,8 @@ namespace TalsaLia.component.data
             {
                 string whichName = this.communicationName;
                 // The alternate name is used only for the description and the display name. The
-                // colour is still read under CommunicationName. Its {0} takes the text between < and >
-                // in the communication name.
-                if( this.AlternameResourceName != "") whichName = string.Format(this.AlternameResourceName, System.Text.RegularExpressions.Regex.Match(this.communicationName, "<(.*?)>").Groups[1].Value);
+                // colour is still read under CommunicationName.
+                if( this.AlternameResourceName != "") whichName = UITool.formatAlternateName(this.AlternameResourceName, this.communicationName);
                 string description = this.communicationProvider.getDescription(whichName);
                 if (description == "") description = VALLATECControlManager.getText("TOOLTIP_MISSING");
                 // The text is built on each opening, so it reflects the provider's texts at that

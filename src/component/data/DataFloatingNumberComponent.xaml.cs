@@ -355,8 +355,7 @@ namespace TalsaLia.component.data
                 string whichName = this.communicationName;
                 if (this.AlternameResourceName != "")
                 {
-                    // Its {0} takes the text between < and > in the communication name.
-                    whichName = string.Format(this.AlternameResourceName, System.Text.RegularExpressions.Regex.Match(this.communicationName, "<(.*?)>").Groups[1].Value);
+                    whichName = UITool.formatAlternateName(this.AlternameResourceName, this.communicationName);
                 }
                 string description = this.communicationProvider.getDescription(whichName);
                 if (description == "")
