@@ -50,7 +50,7 @@ namespace TalsaLia.component.data
         /// </summary>
         public DataNumberBox()
         {
-            base.ValueChange += new EventHandler(this.OnValueChange);
+            this.ValueChange += new EventHandler(this.OnValueChange);
             // OnToolTipOpening fills in the text each time the base NumberBox asks for it.
             this.ToolTipSetup += new ToolTipEventHandler(this.OnToolTipOpening);
             // Non-empty placeholder until the real text is first built.
